@@ -96,8 +96,8 @@ namespace Velbevel
             }
             
             this.device = device;
-            basicEffect = new BasicEffect(device, null);
-            vertDeclaration = new VertexDeclaration(device, VertexPositionColor.VertexElements);
+            basicEffect = new BasicEffect(device);
+            vertDeclaration = VertexPositionColor.VertexDeclaration;
         }
 
         public void NewParticleCircle(int num, Vector3 position, Vector3 heading, float Velocity, int tick, Color col)
@@ -162,7 +162,8 @@ namespace Velbevel
         {
             basicEffect.LightingEnabled = false;
             basicEffect.VertexColorEnabled = true;
-            device.RenderState.PointSize = 2f;
+            basicEffect.View = viewMatrix;
+            basicEffect.Projection = projectionMatrix;
             int c = 0;
             LinkedListNode<Particle> node = this.activeParticles.First;
                         
@@ -195,6 +196,7 @@ namespace Velbevel
             }
             if (c>0)
             {
+                basicEffect.CurrentTechnique.Passes[0].Apply();
                 device.DrawUserPrimitives(PrimitiveType.LineList, particleLineVertices, 0, c / 2);
             } 
         }
@@ -208,7 +210,8 @@ namespace Velbevel
         {
             basicEffect.LightingEnabled = false;
             basicEffect.VertexColorEnabled = true;
-            device.RenderState.PointSize = 2f;
+            basicEffect.View = viewMatrix;
+            basicEffect.Projection = projectionMatrix;
             // The array is reallocated every call to match the list size.
             vertices = new VertexPositionColorTexture[mListParticle.Count];
             int i=0;
@@ -226,6 +229,7 @@ namespace Velbevel
                 } 
                 else mListParticle.RemoveAt(i); 
             }
+            basicEffect.CurrentTechnique.Passes[0].Apply();
             if (i>0) device.DrawUserPrimitives(PrimitiveType.PointList, vertices, 0, i);
         }
     }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 
 namespace Velbevel
@@ -33,16 +32,13 @@ namespace Velbevel
 			bulletTick--;
 			// Blending with One/One adds bullet colours onto the scene. The blend is switched off
 			// again afterwards so later draws are not affected.
-			graphics.GraphicsDevice.RenderState.AlphaBlendEnable = true;
-			graphics.GraphicsDevice.RenderState.SourceBlend = Blend.One;
-			graphics.GraphicsDevice.RenderState.DestinationBlend = Blend.One;
-			graphics.GraphicsDevice.RenderState.BlendFunction = BlendFunction.Add;
+			graphics.GraphicsDevice.BlendState = BlendState.Additive;
 
 			foreach (Bullet b in ListBullet)
 			{
 				b.draw();
 			}
-            graphics.GraphicsDevice.RenderState.AlphaBlendEnable = false;
+            graphics.GraphicsDevice.BlendState = BlendState.Opaque;
 		}
 
 		public void NewBullet(Vector3 Position, float Angle, float Velocity)

@@ -38,7 +38,7 @@ namespace Velbevel
 		public Starfield(ref GraphicsDevice device, int NumStars, float MaxX, float MaxY, float MaxZ, float MaxVel)
 		{
             this.device = device;
-            basicEffect = new BasicEffect(device, null);
+            basicEffect = new BasicEffect(device);
 
 			mNumStars = NumStars;
 			mMaxX = MaxX;
@@ -48,8 +48,7 @@ namespace Velbevel
 
 			InitStars();
 
-            vertexDeclaration = new VertexDeclaration(device, VertexPositionColor.VertexElements);
-            device.VertexDeclaration = vertexDeclaration;
+            vertexDeclaration = VertexPositionColor.VertexDeclaration;
 		}
 
 		private void InitStars()
@@ -70,10 +69,9 @@ namespace Velbevel
 		{
 			basicEffect.View = viewMatrix;
 			basicEffect.Projection = projectionMatrix;			
-			basicEffect.Begin();
             foreach (EffectPass pass in basicEffect.CurrentTechnique.Passes)
             {
-                pass.Begin();
+                pass.Apply();
                 for (int i = 0; i < this.mNumStars; i+=2)
                 {
                     // Drawing also moves the stars, so each Draw call advances them one step.
@@ -97,9 +95,7 @@ namespace Velbevel
                 }
                 // One line per pair, so mNumStars / 2 primitives.
                 device.DrawUserPrimitives(PrimitiveType.LineList, vertices, 0, this.mNumStars / 2);
-                pass.End();
             }
-			basicEffect.End();
 		}
 
         public void MovePointsVel(Vector3 offset)
@@ -123,9 +119,9 @@ namespace Velbevel
 
         public void DrawPoints(Matrix viewMatrix, Matrix projectionMatrix)
         {
-            device.RenderState.PointSize = 1.5f;
-
-            device.VertexDeclaration = vertexDeclaration;
+            basicEffect.View = viewMatrix;
+            basicEffect.Projection = projectionMatrix;
+            basicEffect.CurrentTechnique.Passes[0].Apply();
             // The count of mNumStars / 2 draws only the first half of the array as points.
             device.DrawUserPrimitives(PrimitiveType.PointList, vertices, 0, this.mNumStars / 2);
         }

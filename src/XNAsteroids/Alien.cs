@@ -805,7 +805,7 @@ namespace XNAsteroids
 			
 			ModelX.CopyAbsoluteBoneTransformsTo(modelTransforms);
 			
-			device.RenderState.FillMode = FillMode.Solid;
+			device.RasterizerState = RasterizerState.CullCounterClockwise;
 			
 			foreach (ModelMesh mesh in ModelX.Meshes)
 			{
@@ -819,7 +819,7 @@ namespace XNAsteroids
 				mesh.Draw();
 			}
 			
-			device.RenderState.FillMode = FillMode.Solid;
+			device.RasterizerState = RasterizerState.CullCounterClockwise;
 			basicEffect.World = origEffectMatrix;	
 		}	
 		
@@ -836,7 +836,7 @@ namespace XNAsteroids
 			
 			ModelX.CopyAbsoluteBoneTransformsTo(modelTransforms);
 			
-			device.RenderState.FillMode = FillMode.Solid;
+			device.RasterizerState = RasterizerState.CullCounterClockwise;
 			
 			foreach (ModelMesh mesh in ModelX.Meshes)
 			{
@@ -850,7 +850,7 @@ namespace XNAsteroids
 				mesh.Draw();
 			}
 			
-			device.RenderState.FillMode = FillMode.Solid;
+			device.RasterizerState = RasterizerState.CullCounterClockwise;
 			basicEffect.World = origEffectMatrix;	
 		}			
 		
