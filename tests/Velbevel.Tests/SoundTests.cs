@@ -1,23 +1,29 @@
-using Microsoft.Xna.Framework.Audio;
 using Xunit;
 
 namespace Velbevel.Tests
 {
+    [Collection("Game")]
     public class SoundTests
     {
+        readonly GameFixture fixture;
+
+        public SoundTests(GameFixture fixture)
+        {
+            this.fixture = fixture;
+        }
+
         [Fact]
         public void EveryCueThePlayerUsesPlays()
         {
-            AudioEngine audioEngine = new AudioEngine("Content/Velbevel.xgs");
-            WaveBank waveBank = new WaveBank(audioEngine, "Content/Velbevel.xwb");
-            SoundBank soundBank = new SoundBank(audioEngine, "Content/Velbevel.xsb");
-
-            foreach (string cue in new[] { "playerShoot", "playerHurt", "cubeClumpExplode", "cubeClumpHit",
-                "alien1hit", "alien2hit", "alien2hit-1", "alien4hit", "alien13hit" })
+            fixture.Run(() =>
             {
-                soundBank.PlayCue(cue);
-            }
-            audioEngine.Update();
+                foreach (string cue in new[] { "playerShoot", "playerHurt", "cubeClumpExplode", "cubeClumpHit",
+                    "alien1hit", "alien2hit", "alien2hit-1", "alien4hit", "alien13hit" })
+                {
+                    fixture.Game.soundBank.PlayCue(cue);
+                }
+                fixture.Game.audioEngine.Update();
+            });
         }
     }
 }
