@@ -1,4 +1,6 @@
 using System;
+using System.IO;
+using System.Xml.Serialization;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Graphics;
@@ -25,6 +27,10 @@ namespace Velbevel
         public AudioEngine audioEngine;
         public WaveBank waveBank;
         public SoundBank soundBank;
+
+        public HighScores highScores;
+        public string highScoresFile = Path.Combine(
+            Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Velbevel", "HighScores.xml");
 
         public Game1()
         {
@@ -73,6 +79,48 @@ namespace Velbevel
             aliens.enemy5Model = XNAUtils.LoadModelWithBoundingSphere(ref transforms, "enemy5", Content);
             player.cubeClumps = cubeClumps;
             player.aliens = aliens;
+
+            LoadHighScores();
+        }
+
+        /// <summary>
+        /// Reads the table from highScoresFile, or starts a new one when there is no file yet.
+        /// </summary>
+        public void LoadHighScores()
+        {
+            if (!File.Exists(highScoresFile))
+            {
+                highScores = new HighScores();
+                return;
+            }
+            using (FileStream stream = File.OpenRead(highScoresFile))
+                highScores = (HighScores)new XmlSerializer(typeof(HighScores)).Deserialize(stream);
+        }
+
+        /// <summary>
+        /// Enters the score in the table if it beats the last slot, saves the table, clears the
+        /// field and starts the player again with its start protection.
+        /// </summary>
+        void GameOver()
+        {
+            HighScores.ScoreAndInitial[] table = highScores.HiScores;
+            if (player.Score > table[table.Length - 1].score)
+            {
+                int i = table.Length - 1;
+                for (; i > 0 && table[i - 1].score < player.Score; i--)
+                    table[i] = table[i - 1];
+                table[i].score = player.Score;
+                table[i].name = "AAA";
+            }
+            Directory.CreateDirectory(Path.GetDirectoryName(highScoresFile));
+            using (FileStream stream = File.Create(highScoresFile))
+                new XmlSerializer(typeof(HighScores)).Serialize(stream, highScores);
+
+            aliens.Reset();
+            cubeClumps.Reset();
+            player.Health = 100;
+            player.Score = 0;
+            player.startTick = 0;
         }
 
         protected override void Update(GameTime gameTime)
@@ -82,9 +130,11 @@ namespace Velbevel
 
             player.update();
             aliens.update();
+            if (player.Health <= 0)
+                GameOver();
             starfield.MovePointsVel(player.moved);
             audioEngine.Update();
-            Window.Title = "Score " + player.Score + "  Health " + player.Health;
+            Window.Title = "Score " + player.Score + "  Health " + player.Health + "  Best " + highScores.HiScores[0].score;
 
             base.Update(gameTime);
         }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Concurrent;
+using System.IO;
 using System.Runtime.ExceptionServices;
 using System.Threading;
 using Xunit;
@@ -16,6 +17,7 @@ namespace Velbevel.Tests
         readonly BlockingCollection<Action> work = new BlockingCollection<Action>();
         readonly Thread thread;
         public Game1 Game;
+        readonly string folder = Path.Combine(Path.GetTempPath(), "velbevel-tests-" + Guid.NewGuid());
 
         public GameFixture()
         {
@@ -24,6 +26,7 @@ namespace Velbevel.Tests
             Run(() =>
             {
                 Game = new Game1();
+                Game.highScoresFile = Path.Combine(folder, "HighScores.xml");
                 Game.IsFixedTimeStep = false;
                 Game.RunOneFrame();
             });
@@ -51,6 +54,8 @@ namespace Velbevel.Tests
             Run(() => Game.Dispose());
             work.CompleteAdding();
             thread.Join();
+            if (Directory.Exists(folder))
+                Directory.Delete(folder, true);
         }
     }
 

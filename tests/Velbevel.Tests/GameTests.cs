@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Reflection;
 using Microsoft.Xna.Framework;
 using XNAsteroids;
@@ -53,7 +54,8 @@ namespace Velbevel.Tests
                 game.RunOneFrame();
 
                 Assert.Equal(startTick + 2, player.startTick);
-                Assert.Equal("Score " + player.Score + "  Health " + player.Health, game.Window.Title);
+                Assert.Equal("Score " + player.Score + "  Health " + player.Health + "  Best " + game.highScores.HiScores[0].score,
+                    game.Window.Title);
                 Assert.Same(game.aliens, player.aliens);
                 Assert.Same(game.cubeClumps, player.cubeClumps);
                 Assert.Same(game.soundBank, player.soundBank);
@@ -213,6 +215,39 @@ namespace Velbevel.Tests
                 player.update();
                 Assert.Equal(health - 5 - 1, player.Health);
                 Assert.Equal(Vector3.Zero, player.pos);
+            });
+        }
+    
+        [Fact]
+        public void GameOverEntersTheScoreSavesTheTableAndRestarts()
+        {
+            fixture.Run(() =>
+            {
+                ClearField();
+                for (int i = 0; i < 10; i++)
+                    game.highScores.HiScores[i].score = 100 - 10 * i;
+                game.aliens.ListAliens.Add(game.aliens.NewAlien(new Vector3(-50, 40, 0), 1));
+                player.Score = 55;
+                player.Health = 0;
+
+                game.RunOneFrame();
+
+                Assert.Equal(new[] { 100, 90, 80, 70, 60, 55, 50, 40, 30, 20 }, game.highScores.HiScores.Select(h => h.score));
+                Assert.Equal("AAA", game.highScores.HiScores[5].name);
+                Assert.Equal(100, player.Health);
+                Assert.Equal(0, player.Score);
+                Assert.Equal(1, player.startTick);
+                Assert.Empty(game.aliens.ListAliens);
+                Assert.All(game.cubeClumps.ListCubeClumps, c => Assert.True(c.scale < 0.02f));
+
+                HighScores.ScoreAndInitial[] saved = game.highScores.HiScores;
+                game.LoadHighScores();
+                Assert.Equal(saved, game.highScores.HiScores);
+
+                player.Score = 20;
+                player.Health = -3;
+                game.RunOneFrame();
+                Assert.Equal(saved, game.highScores.HiScores);
             });
         }
     }

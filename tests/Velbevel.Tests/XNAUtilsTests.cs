@@ -36,6 +36,14 @@ namespace Velbevel.Tests
         }
 
         [Fact]
+        public void FadeColourDimsEachChannelDownToZeroAndKeepsAlpha()
+        {
+            Color faded = XNAUtils.FadeColour(new Color(255, 100, 1, 200), 0.1f);
+
+            Assert.Equal(new Color(229, 74, 0, 200), faded);
+        }
+
+        [Fact]
         public void CollideSQRTIsStrictAtTheSumOfRadii()
         {
             Vector3 a = new Vector3(0, 0, 0);
