@@ -122,8 +122,8 @@ namespace Velbevel
             basicEffect.View = viewMatrix;
             basicEffect.Projection = projectionMatrix;
             basicEffect.CurrentTechnique.Passes[0].Apply();
-            // The count of mNumStars / 2 draws only the first half of the array as points.
-            device.DrawUserPrimitives(PrimitiveType.PointList, vertices, 0, this.mNumStars / 2);
+            // One point per vertex, so every head and tail is drawn.
+            device.DrawUserPrimitives(PrimitiveType.PointList, vertices, 0, this.mNumStars);
         }
 	}
 }

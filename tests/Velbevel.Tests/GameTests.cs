@@ -1,6 +1,7 @@
 using System.Linq;
 using System.Reflection;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
 using XNAsteroids;
 using Xunit;
 
@@ -218,6 +219,38 @@ namespace Velbevel.Tests
             });
         }
     
+        [Fact]
+        public void ParticlesAreDrawnThroughTheGivenCamera()
+        {
+            fixture.Run(() =>
+            {
+                GraphicsDevice device = game.GraphicsDevice;
+                ParticleEngine1 engine = new ParticleEngine1(device);
+                Matrix view = Matrix.CreateLookAt(new Vector3(0, 0, 50), Vector3.Zero, Vector3.Up);
+                Matrix projection = Matrix.CreateOrthographicOffCenter(-32, 32, -32, 32, 1, 100);
+                engine.DrawParticleLine(view, projection);
+                engine.NewParticle(new Vector3(20, 20, 0), Vector3.Zero, 0, 10, Color.White);
+                engine.AddParticleLine(new Vector3(-20, -20, 0), Vector3.UnitX, 0, 10, 10, Color.White);
+
+                Color[] pixels = new Color[64 * 64];
+                using (RenderTarget2D target = new RenderTarget2D(device, 64, 64))
+                {
+                    device.SetRenderTarget(target);
+                    device.Clear(Color.Black);
+                    engine.Draw(view, projection);
+                    engine.DrawParticleLine(view, projection);
+                    device.SetRenderTarget(null);
+                    target.GetData(pixels);
+                }
+
+                // World (x, y) falls on pixel (32 + x, 32 - y).
+                bool Lit(int x0, int x1, int y) => Enumerable.Range(x0, x1 - x0 + 1)
+                    .Any(x => Enumerable.Range(y - 1, 3).Any(row => pixels[row * 64 + x].R > 128));
+                Assert.True(Lit(51, 53, 12));
+                Assert.True(Lit(4, 10, 52));
+            });
+        }
+
         [Fact]
         public void GameOverEntersTheScoreSavesTheTableAndRestarts()
         {
