@@ -828,7 +828,7 @@ namespace XNAsteroids
 			Matrix origEffectMatrix = basicEffect.World;
 			
 			// ship
-			ModelX = enemy4Model;
+			ModelX = enemy5Model;
 			modelTransforms = new Matrix[ModelX.Bones.Count];	
 			worldMatrix = Matrix.Multiply(Matrix.CreateScale(scale), Matrix.Identity);
 			worldMatrix = Matrix.Multiply(worldMatrix, Matrix.CreateRotationZ((float)spinPos.Z));

@@ -44,12 +44,14 @@ namespace XNAsteroids
         }
 
         /// <summary>
-        /// Each alien gets one final update before the whole list is dropped.
+        /// Each alien gets one final update before the whole list, and any missile it queued, is
+        /// dropped.
         /// </summary>
         public void Reset() 
         { 
             foreach (Alien al in ListAliens) al.update(); 
             ListAliens.Clear(); 
+            ListNewAliens.Clear();
         }
 
         /// <summary>
@@ -101,6 +103,7 @@ namespace XNAsteroids
                 alien = al;
                 ListAliens.Remove(alien);
             }
+            ListRemoveAliens.Clear();
 
             //update
             foreach (Alien al in ListAliens)

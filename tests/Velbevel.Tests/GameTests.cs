@@ -188,6 +188,7 @@ namespace Velbevel.Tests
                 game.aliens.update();
                 Assert.DoesNotContain(missile, game.aliens.ListAliens);
                 Assert.Contains(heavy, game.aliens.ListAliens);
+                Assert.Empty(game.aliens.ListRemoveAliens);
             });
         }
 
