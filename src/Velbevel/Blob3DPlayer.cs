@@ -185,7 +185,7 @@ namespace Velbevel
             moved.Z = newTrans.M43;
 
             // This random colour is not used by the exhaust below.
-            Color color = new Color((byte)rand.Next(255), (byte)rand.Next(255), (byte)rand.Next(255));
+            Color color = new Color(rand.Next(255), rand.Next(255), rand.Next(255));
             for (int dups = 0; dups < 5; dups++)
             {
                 // Random spread of plus or minus 30 degrees, converted to radians, around the
@@ -196,7 +196,7 @@ namespace Velbevel
                 particleEngine.AddParticleLine(pos, new Vector3(-newTrans.M41, -newTrans.M42, -newTrans.M43),
                     (float)rand.NextDouble(), 1, rand.Next(25) + 25, new Color(0, 0, 255));
                 particleEngine.AddParticleLine(pos, new Vector3(-newTrans.M41, -newTrans.M42, -newTrans.M43),
-                    (float)rand.NextDouble(), 2, rand.Next(25) + 25, new Color(0, (byte)(rand.Next(32) + 32), 255));
+                    (float)rand.NextDouble(), 2, rand.Next(25) + 25, new Color(0, rand.Next(32) + 32, 255));
             }
 
             VibrateOff();
@@ -344,9 +344,9 @@ namespace Velbevel
             {
                 modelTransforms = new Matrix[ModelX.Bones.Count];
                 worldMatrix = Matrix.Multiply(Matrix.CreateScale(scale), Matrix.Identity);
-                worldMatrix = Matrix.Multiply(worldMatrix, Matrix.CreateRotationX((float)rot.X));
-                worldMatrix = Matrix.Multiply(worldMatrix, Matrix.CreateRotationY((float)rot.Y));
-                worldMatrix = Matrix.Multiply(worldMatrix, Matrix.CreateRotationZ((float)rot.Z));
+                worldMatrix = Matrix.Multiply(worldMatrix, Matrix.CreateRotationX(rot.X));
+                worldMatrix = Matrix.Multiply(worldMatrix, Matrix.CreateRotationY(rot.Y));
+                worldMatrix = Matrix.Multiply(worldMatrix, Matrix.CreateRotationZ(rot.Z));
                 worldMatrix = Matrix.Multiply(worldMatrix, Matrix.CreateTranslation(pos));
                
 
@@ -368,7 +368,7 @@ namespace Velbevel
                 // rot.Z.
                 modelTransforms = new Matrix[playergunModel.Bones.Count];
                 worldMatrix = Matrix.Multiply(Matrix.CreateScale(scale), Matrix.Identity);
-                worldMatrix = Matrix.Multiply(worldMatrix, Matrix.CreateRotationZ((float)gunRot));
+                worldMatrix = Matrix.Multiply(worldMatrix, Matrix.CreateRotationZ(gunRot));
                 worldMatrix = Matrix.Multiply(worldMatrix, Matrix.CreateTranslation(pos));
 
 

@@ -48,9 +48,9 @@ namespace Velbevel
 
 				modelTransforms = new Matrix[ModelX.Bones.Count];
 				worldMatrix = Matrix.Multiply(Matrix.CreateScale(scale), Matrix.Identity);
-				worldMatrix = Matrix.Multiply(worldMatrix, Matrix.CreateRotationX((float)rot.X));
-				worldMatrix = Matrix.Multiply(worldMatrix, Matrix.CreateRotationY((float)rot.Y));
-				worldMatrix = Matrix.Multiply(worldMatrix, Matrix.CreateRotationZ((float)rot.Z));
+				worldMatrix = Matrix.Multiply(worldMatrix, Matrix.CreateRotationX(rot.X));
+				worldMatrix = Matrix.Multiply(worldMatrix, Matrix.CreateRotationY(rot.Y));
+				worldMatrix = Matrix.Multiply(worldMatrix, Matrix.CreateRotationZ(rot.Z));
 
 				// The angles and colours made in this loop are never used, but each pass still
 				// takes numbers from the shared Random.
@@ -59,7 +59,7 @@ namespace Velbevel
 					float angle = ((float)rand.NextDouble() * 40 - 20) * MathHelper.Pi / 180.0f;
 					Matrix rotmx = Matrix.Multiply(Matrix.Identity, Matrix.CreateTranslation(0, vel, 0));
 					rotmx = Matrix.Multiply(rotmx, Matrix.CreateRotationZ(rot.Z + angle));
-					Color c = new Color((byte)rand.Next(255), (byte)rand.Next(255), (byte)rand.Next(255));
+					Color c = new Color(rand.Next(255), rand.Next(255), rand.Next(255));
 				}
 
 				worldMatrix = Matrix.Multiply(worldMatrix, Matrix.CreateTranslation(pos));

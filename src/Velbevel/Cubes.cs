@@ -135,13 +135,13 @@ namespace Velbevel
                     for (int i = 0; i < 20; i++)
                     {
                         // 0.017453292 is PI / 180, converting whole degrees to radians.
-                        float R = (float)rand.Next(360) * 0.017453292f;
+                        float R = rand.Next(360) * 0.017453292f;
                         // A point up to 1 unit along Y is rotated about Z. The negated translation
                         // row M41 to M43 is then a random XY direction of length [0, 1). Sparks
                         // get speed [0, 0.25) and a Tick of 0 to 49.
                         Matrix hMat = Matrix.Multiply(Matrix.Identity, Matrix.CreateTranslation(0, (float)rand.NextDouble(), 0));                        
                         hMat = Matrix.Multiply(hMat, Matrix.CreateRotationZ(R));
-                        Color col = new Color((byte)rand.Next(255), (byte)rand.Next(255), (byte)rand.Next(255));
+                        Color col = new Color(rand.Next(255), rand.Next(255), rand.Next(255));
                         particleEngine.NewParticle(pos, new Vector3(-hMat.M41, -hMat.M42, -hMat.M43), (float)rand.NextDouble()*0.25f, rand.Next(50), Microsoft.Xna.Framework.Color.White);
                     }
                 }
@@ -153,9 +153,9 @@ namespace Velbevel
             // The order is scale, then rotate X, Y, Z, then translate last, so the cube spins
             // about its own centre.
             mWorldMatrix = Matrix.Multiply(Matrix.CreateScale(scale), Matrix.Identity);            
-            mWorldMatrix = Matrix.Multiply(mWorldMatrix, Matrix.CreateRotationX((float)rot.X));
-            mWorldMatrix = Matrix.Multiply(mWorldMatrix, Matrix.CreateRotationY((float)rot.Y));
-            mWorldMatrix = Matrix.Multiply(mWorldMatrix, Matrix.CreateRotationZ((float)rot.Z));
+            mWorldMatrix = Matrix.Multiply(mWorldMatrix, Matrix.CreateRotationX(rot.X));
+            mWorldMatrix = Matrix.Multiply(mWorldMatrix, Matrix.CreateRotationY(rot.Y));
+            mWorldMatrix = Matrix.Multiply(mWorldMatrix, Matrix.CreateRotationZ(rot.Z));
             mWorldMatrix = Matrix.Multiply(mWorldMatrix, Matrix.CreateTranslation(pos));
             
             // Bone transforms keep each mesh placed relative to the model's root.

@@ -712,9 +712,9 @@ namespace XNAsteroids
 			// Order is scale, then X/Y/Z spin, then translation. Translation must come last so the
 			// spin happens about the alien's own centre.
 			worldMatrix = Matrix.Multiply(Matrix.CreateScale(scale), Matrix.Identity);
-			worldMatrix = Matrix.Multiply(worldMatrix, Matrix.CreateRotationX((float)spinPos.X));
-			worldMatrix = Matrix.Multiply(worldMatrix, Matrix.CreateRotationY((float)spinPos.Y));
-			worldMatrix = Matrix.Multiply(worldMatrix, Matrix.CreateRotationZ((float)spinPos.Z));
+			worldMatrix = Matrix.Multiply(worldMatrix, Matrix.CreateRotationX(spinPos.X));
+			worldMatrix = Matrix.Multiply(worldMatrix, Matrix.CreateRotationY(spinPos.Y));
+			worldMatrix = Matrix.Multiply(worldMatrix, Matrix.CreateRotationZ(spinPos.Z));
 			worldMatrix = Matrix.Multiply(worldMatrix, Matrix.CreateTranslation(pos));
 			
 			ModelX.CopyAbsoluteBoneTransformsTo(modelTransforms);
@@ -743,9 +743,9 @@ namespace XNAsteroids
 			ModelX = enemy2Model;
 			modelTransforms = new Matrix[ModelX.Bones.Count];	
 			worldMatrix = Matrix.Multiply(Matrix.CreateScale(scale), Matrix.Identity);
-			worldMatrix = Matrix.Multiply(worldMatrix, Matrix.CreateRotationX((float)spinPos.X));
-			worldMatrix = Matrix.Multiply(worldMatrix, Matrix.CreateRotationY((float)spinPos.Y));
-			worldMatrix = Matrix.Multiply(worldMatrix, Matrix.CreateRotationZ((float)spinPos.Z));
+			worldMatrix = Matrix.Multiply(worldMatrix, Matrix.CreateRotationX(spinPos.X));
+			worldMatrix = Matrix.Multiply(worldMatrix, Matrix.CreateRotationY(spinPos.Y));
+			worldMatrix = Matrix.Multiply(worldMatrix, Matrix.CreateRotationZ(spinPos.Z));
 			worldMatrix = Matrix.Multiply(worldMatrix, Matrix.CreateTranslation(pos));
 			
 			ModelX.CopyAbsoluteBoneTransformsTo(modelTransforms);
@@ -773,7 +773,7 @@ namespace XNAsteroids
 			modelTransforms = new Matrix[ModelX.Bones.Count];	
 			worldMatrix = Matrix.Multiply(Matrix.CreateScale(scale), Matrix.Identity);
 			// This model tumbles only about Z.
-			worldMatrix = Matrix.Multiply(worldMatrix, Matrix.CreateRotationZ((float)spinPos.Z));
+			worldMatrix = Matrix.Multiply(worldMatrix, Matrix.CreateRotationZ(spinPos.Z));
 			worldMatrix = Matrix.Multiply(worldMatrix, Matrix.CreateTranslation(pos));
 			
 			ModelX.CopyAbsoluteBoneTransformsTo(modelTransforms);
@@ -800,7 +800,7 @@ namespace XNAsteroids
 			ModelX = enemy4Model;
 			modelTransforms = new Matrix[ModelX.Bones.Count];	
 			worldMatrix = Matrix.Multiply(Matrix.CreateScale(scale), Matrix.Identity);
-			worldMatrix = Matrix.Multiply(worldMatrix, Matrix.CreateRotationZ((float)spinPos.Z));
+			worldMatrix = Matrix.Multiply(worldMatrix, Matrix.CreateRotationZ(spinPos.Z));
 			worldMatrix = Matrix.Multiply(worldMatrix, Matrix.CreateTranslation(pos));
 			
 			ModelX.CopyAbsoluteBoneTransformsTo(modelTransforms);
@@ -831,7 +831,7 @@ namespace XNAsteroids
 			ModelX = enemy5Model;
 			modelTransforms = new Matrix[ModelX.Bones.Count];	
 			worldMatrix = Matrix.Multiply(Matrix.CreateScale(scale), Matrix.Identity);
-			worldMatrix = Matrix.Multiply(worldMatrix, Matrix.CreateRotationZ((float)spinPos.Z));
+			worldMatrix = Matrix.Multiply(worldMatrix, Matrix.CreateRotationZ(spinPos.Z));
 			worldMatrix = Matrix.Multiply(worldMatrix, Matrix.CreateTranslation(pos));
 			
 			ModelX.CopyAbsoluteBoneTransformsTo(modelTransforms);
