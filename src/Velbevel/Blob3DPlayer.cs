@@ -194,7 +194,7 @@ namespace Velbevel
                 newTrans = Matrix.Multiply(Matrix.Identity, Matrix.CreateTranslation(0, vel,0));
                 newTrans = Matrix.Multiply(newTrans, Matrix.CreateRotationZ(rot.Z + rRot));
                 particleEngine.AddParticleLine(pos, new Vector3(-newTrans.M41, -newTrans.M42, -newTrans.M43),
-                    (float)rand.NextDouble(), 1, rand.Next(25) + 25, new Color(0, 0, 255));
+                    (float)rand.NextDouble(), 1, rand.Next(25) + 25, Color.Blue);
                 particleEngine.AddParticleLine(pos, new Vector3(-newTrans.M41, -newTrans.M42, -newTrans.M43),
                     (float)rand.NextDouble(), 2, rand.Next(25) + 25, new Color(0, rand.Next(32) + 32, 255));
             }
@@ -251,7 +251,7 @@ namespace Velbevel
                         collidedClump.SetScale(collidedClump.scale - .2f);
                         if (collidedClump.scale <= .4f)
                         {
-                            Color col = new Color((byte)255, (byte)255, (byte)255);
+                            Color col = Color.White;
                             this.Score += 10;
                             // Bursts reuse newTrans from the last exhaust loop pass, so they drift
                             // opposite the ship's recent heading.
@@ -263,7 +263,7 @@ namespace Velbevel
                         }
                         else
                         {
-                            Color col = new Color((byte)255, (byte)255, (byte)255);
+                            Color col = Color.White;
                             particleEngine.NewParticleCircleRandomVelLine(14, collidedClump.pos, new Vector3(-newTrans.M41, -newTrans.M42, -newTrans.M43), 0.1f + (float)rand.NextDouble(), .5f, 50, col);
                             soundBank.PlayCue("cubeClumpHit");
                         }

@@ -142,7 +142,7 @@ namespace Velbevel
                         Matrix hMat = Matrix.Multiply(Matrix.Identity, Matrix.CreateTranslation(0, (float)rand.NextDouble(), 0));                        
                         hMat = Matrix.Multiply(hMat, Matrix.CreateRotationZ(R));
                         Color col = new Color(rand.Next(255), rand.Next(255), rand.Next(255));
-                        particleEngine.NewParticle(pos, new Vector3(-hMat.M41, -hMat.M42, -hMat.M43), (float)rand.NextDouble()*0.25f, rand.Next(50), Microsoft.Xna.Framework.Color.White);
+                        particleEngine.NewParticle(pos, new Vector3(-hMat.M41, -hMat.M42, -hMat.M43), (float)rand.NextDouble()*0.25f, rand.Next(50), Color.White);
                     }
                 }
             }

@@ -90,7 +90,7 @@ namespace Velbevel
                         vertices[i + 1].Position.Y = vertices[i].Position.Y;
                         vertices[i + 1].Position.Z = vertices[i].Position.Z + (4);
                     }
-                    vertices[i].Color = new Color(255, 255, 255);
+                    vertices[i].Color = Color.White;
                     vertices[i + 1].Color = vertices[i].Color;
                 }
                 // One line per pair, so mNumStars / 2 primitives.

@@ -156,7 +156,7 @@ namespace XNAsteroids
 					particleEngine.NewParticle(pos, 
 	                                           new Vector3(-trans.M41, -trans.M42, -trans.M43), 
                                                (float)rand.NextDouble() * 0.25f, 
-                                               rand.Next(10) + 20, new Color(255, 0, 0));
+                                               rand.Next(10) + 20, Color.Red);
 				}
 				
 				spinPos += spin;
@@ -408,7 +408,7 @@ namespace XNAsteroids
 						// particle bang
 						particleEngine.NewParticleCircleRandomVel(16, cubic.pos, 
 	                                new Vector3(-trans.M41, -trans.M42, -trans.M43) , 1.0f, 50, 
-                                    new Color(255, 255, 255));
+                                    Color.White);
 						cubic.Reset();
 					}
 					
@@ -427,7 +427,7 @@ namespace XNAsteroids
 				trans = Matrix.Multiply(trans, Matrix.CreateRotationZ(rot.Z + ra));
 				particleEngine.NewParticle(pos, new Vector3(-trans.M41, -trans.M42, -trans.M43), 
                                            (float)rand.NextDouble() * 0.25f, rand.Next(20) + 40, 
-                                           new Color(0, 255, 0));
+                                           Color.Lime);
 			}
 						
 			// Spins twice as fast as the other types.
@@ -500,10 +500,10 @@ namespace XNAsteroids
 				trans = Matrix.Multiply(trans, Matrix.CreateRotationZ(rot.Z + ra));
 				particleEngine.NewParticle(pos, new Vector3(-trans.M41, -trans.M42, -trans.M43), 
                                            (float)rand.NextDouble() * 0.5f, rand.Next(10), 
-                                           new Color(255, 0, 0));
+                                           Color.Red);
 				particleEngine.NewParticle(pos, new Vector3(-trans.M41, -trans.M42, -trans.M43), 
                                            (float)rand.NextDouble() * 0.5f, rand.Next(10), 
-                                           new Color(255, 255, 0));
+                                           Color.Yellow);
 			}
 		}
 		
@@ -596,7 +596,7 @@ namespace XNAsteroids
 				trans = Matrix.Multiply(trans, Matrix.CreateRotationZ(rot.Z + ra));
 				particleEngine.NewParticle(pos, new Vector3(-trans.M41, -trans.M42, -trans.M43), 
                                            (float)rand.NextDouble() * 0.25f, rand.Next(20) + 40, 
-                                           new Color(0, 255, 0));
+                                           Color.Lime);
 			}
 						
 			spinPos += (spin * 2.0f);			
@@ -647,7 +647,7 @@ namespace XNAsteroids
 			switch (AlienType)
 			{
 				case 0:
-					explodeColour = new Color(255, 0, 0);
+					explodeColour = Color.Red;
 					drawScale = 1.0f;
 					this.spinPos = Vector3.Zero;
 					this.spin = XNAUtils.RandomVector3Float(rand, -0.05f, 0.05f);
@@ -657,7 +657,7 @@ namespace XNAsteroids
 					break;
 
 				case 1:
-					explodeColour = new Color(255, 255, 0);
+					explodeColour = Color.Yellow;
 					drawScale = 1.0f;
 					this.spinPos = Vector3.Zero;
 					this.spin = XNAUtils.RandomVector3Float(rand, -0.05f, 0.05f);
@@ -668,7 +668,7 @@ namespace XNAsteroids
 					break;
 	
 				case 2:
-					explodeColour = new Color(255, 0, 0);
+					explodeColour = Color.Red;
 					drawScale = 1.0f;
 					this.spinPos = Vector3.Zero;
 					this.spin = XNAUtils.RandomVector3Float(rand, -0.05f, 0.05f);
@@ -677,7 +677,7 @@ namespace XNAsteroids
 					break;
 													
 				case 3:
-					explodeColour = new Color(0, 0, 255);
+					explodeColour = Color.Blue;
 					drawScale = 4.0f;
 					this.spinPos = Vector3.Zero;
 					this.spin = XNAUtils.RandomVector3Float(rand, -0.05f, 0.05f);
