@@ -309,8 +309,7 @@ namespace Velbevel
 
             foreach (CubeClump cl in collidedClumps)
             {
-                collidedClump = cl;
-                collidedClump.Reset();
+                cl.Reset();
             }
             collidedClumps.Clear();
             #endregion

@@ -15,7 +15,6 @@ namespace Velbevel
 		/// </summary>
 		public Bullet(ref Model model, ref BasicEffect basicEffect, Vector3 position, float angle, float velocity, ref System.Random rand)
 		{
-			Random r = new Random();
 			this.rand = rand;
 			pos = position;
 			rot.Z = angle;

@@ -135,8 +135,6 @@ namespace Velbevel
 					delta = c.pos;
 				}
 
-				Matrix thisWorld = Matrix.CreateScale(c.scale * 0.6f) * Matrix.CreateTranslation(c.pos);
-
 				CubeClump found = null;
 				foreach (CubeClump c1 in ListCubeClumps)
 				{
@@ -214,8 +212,7 @@ namespace Velbevel
 				(BoundingSphere)model2.Tag;
 			BoundingSphere tSphere2 = XNAUtils.TransformBoundingSphere(sphere2, world2);
 
-			bool ret = tSphere1.Intersects(tSphere2);
-			return ret;
+			return tSphere1.Intersects(tSphere2);
 		}
 	}
 }

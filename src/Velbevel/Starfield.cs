@@ -55,7 +55,6 @@ namespace Velbevel
 		{
 			vertices = new VertexPositionColor[mNumStars];
 			vel = new float[mNumStars];
-			vel = new float[mNumStars];
 			for (int i = 0; i < mNumStars; i++)
 			{
 				vel[i] = (float)rand.NextDouble() * mMaxVel;

@@ -881,8 +881,6 @@ namespace XNAsteroids
 			
 			if (draw)
 			{
-				Matrix origEffectMatrix = basicEffect.World;
-				
 				switch (AlienType)
 				{
 					case 0:

@@ -100,25 +100,22 @@ namespace XNAsteroids
             //remove dead alien
             foreach (Alien al in ListRemoveAliens)
             {
-                alien = al;
-                ListAliens.Remove(alien);
+                ListAliens.Remove(al);
             }
             ListRemoveAliens.Clear();
 
             //update
             foreach (Alien al in ListAliens)
             {
-                alien = al;
-                alien.update();
+                al.update();
             }
 
             //add new aliens
             foreach (Alien al in ListNewAliens)
             {
-                alien = al;
-                ListAliens.Add(alien);
+                ListAliens.Add(al);
                 // Aliens fired this frame also get their first update this frame.
-                alien.update();
+                al.update();
             }
             ListNewAliens.Clear();             
         }
