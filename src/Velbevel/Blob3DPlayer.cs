@@ -202,7 +202,7 @@ namespace Velbevel
             VibrateOff();
 
 
-            #region "Collision
+            #region "Collision"
             // Ship damage and hit effects wait until startTick passes 200 draw calls of start
             // protection.
             Alien tmpAlien = aliens.Collide(pos,2);
@@ -409,11 +409,11 @@ namespace Velbevel
         {
             if (GamePad.GetState(PlayerIndex.One).IsConnected)
             {
-                float rlj = (float)rand.NextDouble();
+                float strength = (float)rand.NextDouble();
                 // The clamp keeps the motor strength in 0..1. Adding 0.03 means the motors never
                 // receive exactly zero.
-                rlj = MathHelper.Clamp(rlj + .03f, 0, 1);
-                GamePad.SetVibration(PlayerIndex.One, rlj, rlj);
+                strength = MathHelper.Clamp(strength + .03f, 0, 1);
+                GamePad.SetVibration(PlayerIndex.One, strength, strength);
             }
         }
     }

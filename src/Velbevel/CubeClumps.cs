@@ -178,7 +178,7 @@ namespace Velbevel
 			}
 		}
 
-		/// <returns>Returns the Clump that this objct collided with</returns>
+		/// <returns>Returns the Clump that this object collided with</returns>
 		public CubeClump CollideWithClumps(ref Model m, Vector3 pos, float scale)
 		{
 			CubeClump ret = null;

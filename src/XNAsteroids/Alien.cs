@@ -65,7 +65,7 @@ namespace XNAsteroids
 		/// Turn step in radians per frame. The sign flips each time rot.Z passes the target angle,
 		/// so the heading oscillates around the target instead of settling on it.
 		/// </summary>
-		private float rotZDir = 0.05f;  // asumes up = 0 rads
+		private float rotZDir = 0.05f;  // assumes up = 0 rads
 		
 		/// <summary>
 		/// Wanderer: heads for a random point in the -100..100 square and picks a new one once
