@@ -68,7 +68,6 @@ namespace Velbevel
         GraphicsDevice device;
 
         BasicEffect basicEffect;
-        VertexDeclaration vertDeclaration;
 
         private LinkedList<Particle> activeParticles = new LinkedList<Particle>();
         private LinkedList<Particle> inActiveParticles = new LinkedList<Particle>();
@@ -97,7 +96,6 @@ namespace Velbevel
             
             this.device = device;
             basicEffect = new BasicEffect(device);
-            vertDeclaration = VertexPositionColor.VertexDeclaration;
         }
 
         public void NewParticleCircle(int num, Vector3 position, Vector3 heading, float Velocity, int tick, Color col)

@@ -19,7 +19,6 @@ namespace Velbevel
 	class Starfield
 	{
 		private Random rand = new Random();
-        private VertexDeclaration vertexDeclaration;
 		int mNumStars;
 		float mMaxX;
 		float mMaxY;
@@ -47,8 +46,6 @@ namespace Velbevel
 			mMaxVel = MaxVel;            
 
 			InitStars();
-
-            vertexDeclaration = VertexPositionColor.VertexDeclaration;
 		}
 
 		private void InitStars()
